@@ -1,0 +1,15 @@
+using Xunit;
+
+namespace Tests
+{
+	public class InsertDisc2Tests
+	{
+		[Fact]
+		public void PromptsForDiscTwoAndEndsOnOk()
+		{
+			var p = Programs.Start("MultiUtility/InsertDisc2/InsertDisc2.exe", "", Programs.Bin);
+			Programs.Key(Programs.WaitForWindow("Change Disc"), "Return");
+			Programs.Exits(p);
+		}
+	}
+}

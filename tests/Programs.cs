@@ -1,0 +1,67 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>
+	/// Starts the built programs as a user does, and works their windows through xdotool.
+	/// </summary>
+	static class Programs
+	{
+		public static readonly string Bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+		public static readonly string CommonData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+
+		public static Process Start(string exe, string args, string wd)
+		{
+			ProcessStartInfo startInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, exe) + "\" " + args);
+			startInfo.UseShellExecute = false;
+			startInfo.WorkingDirectory = wd;
+			startInfo.EnvironmentVariables["PATH"] = Path.Combine(Bin, "stubs") + ":" + startInfo.EnvironmentVariables["PATH"];
+			return Process.Start(startInfo);
+		}
+
+		public static string Xdotool(string args)
+		{
+			ProcessStartInfo startInfo = new ProcessStartInfo("xdotool", args);
+			startInfo.UseShellExecute = false;
+			startInfo.RedirectStandardOutput = true;
+			startInfo.RedirectStandardError = true;
+			using (Process p = Process.Start(startInfo))
+			{
+				string output = p.StandardOutput.ReadToEnd().Trim();
+				p.WaitForExit();
+				return output;
+			}
+		}
+
+		/// <summary>
+		/// The id of the visible window titled title, once it is there.
+		/// </summary>
+		public static string WaitForWindow(string title)
+		{
+			for (int i = 0; i < 300; i++)
+			{
+				string found = Xdotool("search --onlyvisible --name \"^" + title + "$\"");
+				if (found.Length > 0)
+					return found.Split('\n')[0];
+				Thread.Sleep(100);
+			}
+			throw new TimeoutException("No window " + title);
+		}
+
+		public static void Key(string window, string key)
+		{
+			Xdotool("key --window " + window + " " + key);
+		}
+
+		public static void Exits(Process p)
+		{
+			Assert.True(p.WaitForExit(30000), "the program did not end");
+		}
+	}
+}
