@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,6 +15,7 @@ namespace Tests
 	static class Programs
 	{
 		public static readonly string Bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+		public const string RegistryKeyName = "Software\\Ixrano\\MultiCdView";
 		public static readonly string CommonData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 
 		public static Process Start(string exe, string args, string wd)
@@ -57,6 +59,26 @@ namespace Tests
 		public static void Key(string window, string key)
 		{
 			Xdotool("key --window " + window + " " + key);
+		}
+
+		/// <summary>
+		/// A disc under root holding the three data sets, one file in a subfolder, and the Setup.cfg
+		/// that InstallChecker writes for it, with every set to go to root/data.
+		/// </summary>
+		public static void WriteSetup(string root)
+		{
+			foreach (string file in new[] { "Catalog/a.txt", "Catalog/sub/b.txt", "Chassi/c.txt", "Servinfo/d.txt" })
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, "disc", file)));
+				File.WriteAllText(Path.Combine(root, "disc", file), file);
+			}
+			File.WriteAllLines(Path.Combine(CommonData, "Setup.cfg"), new[] {
+				"SourceDir=" + Path.Combine(root, "disc"),
+				"CatalogDataPath=" + Path.Combine(root, "data", "Catalog"),
+				"ChassiDataPath=" + Path.Combine(root, "data", "Chassi"),
+				"ServinfoDataPath=" + Path.Combine(root, "data", "Servinfo"),
+				"Region=Europe", "InstallCatalog=True", "InstallChassi=True", "InstallServiceinfo=True", "InstallMode=Data" });
+			Registry.LocalMachine.DeleteSubKeyTree(RegistryKeyName, false);
 		}
 
 		public static void Exits(Process p)

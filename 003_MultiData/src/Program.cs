@@ -5,13 +5,8 @@ using Microsoft.Win32;
 using System.Security.Principal;
 using System.Data;
 using MultiBase.Common;
-using MultiBase.Tools;
-using MultiBase.Config;
-using MultiBase.AccessData;
 using MultiBase.Installation;
-using MultiBase.Managers;
 using MultiBase.Resources;
-using MultiBase.Interface.LanguageSupport;
 
 namespace MultiData
 {
