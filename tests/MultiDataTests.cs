@@ -9,6 +9,11 @@ namespace Tests
 		string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 		string wd = Path.Combine(Programs.Bin, "MultiUtility", "MultiData");
 
+		public MultiDataTests()
+		{
+			Programs.WriteSetup(root);
+		}
+
 		string Data(string file)
 		{
 			return Path.Combine(root, "data", file);
@@ -17,7 +22,6 @@ namespace Tests
 		[Fact]
 		public void Disc1CopiesEveryDataSetAndRegistersIt()
 		{
-			Programs.WriteSetup(root);
 			Programs.Exits(Programs.Start("MultiUtility/MultiData/MultiData.exe", "DVD1 Access", wd));
 
 			Assert.Equal("Catalog/sub/b.txt", File.ReadAllText(Data("Catalog/sub/b.txt")));
@@ -34,7 +38,6 @@ namespace Tests
 		[Fact]
 		public void Disc2CopiesServinfoAlone()
 		{
-			Programs.WriteSetup(root);
 			Programs.Exits(Programs.Start("MultiUtility/MultiData/MultiData.exe", "DVD2", wd));
 
 			Assert.True(File.Exists(Data("Servinfo/d.txt")));
@@ -49,9 +52,8 @@ namespace Tests
 		[InlineData("DVD2", "Setup.cfg")]
 		public void FailureIsLoggedAndShown(string args, string message)
 		{
-			File.Delete(Path.Combine(Programs.CommonData, "Setup.cfg"));
-			if (args.Length == 0)
-				Programs.WriteSetup(root);
+			if (args.Length > 0)
+				File.Delete(Path.Combine(Programs.CommonData, "Setup.cfg"));
 			string log = Path.Combine(Programs.CommonData, "MultiInstall.log");
 			File.Delete(log);
 			var p = Programs.Start("MultiUtility/MultiData/MultiData.exe", args, wd);

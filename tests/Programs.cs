@@ -22,6 +22,7 @@ namespace Tests
 		{
 			ProcessStartInfo startInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, exe) + "\" " + args);
 			startInfo.UseShellExecute = false;
+			startInfo.RedirectStandardOutput = true;
 			startInfo.WorkingDirectory = wd;
 			startInfo.EnvironmentVariables["PATH"] = Path.Combine(Bin, "stubs") + ":" + startInfo.EnvironmentVariables["PATH"];
 			return Process.Start(startInfo);
@@ -59,6 +60,26 @@ namespace Tests
 		public static void Key(string window, string key)
 		{
 			Xdotool("key --window " + window + " " + key);
+		}
+
+		public static void Key(string title, string key, int pause)
+		{
+			Key(WaitForWindow(title), key);
+			Thread.Sleep(pause);
+		}
+
+		/// <summary>
+		/// Clicks the control whose text is title, then gives its program time to answer.
+		/// </summary>
+		public static void Click(string title)
+		{
+			Xdotool("mousemove --window " + WaitForWindow(title) + " 6 8 click 1");
+			Thread.Sleep(500);
+		}
+
+		public static bool IsShown(string title)
+		{
+			return Xdotool("search --onlyvisible --name \"^" + title + "$\"").Length > 0;
 		}
 
 		/// <summary>

@@ -653,7 +653,7 @@ namespace Install
 					if (this.multiAppDataBtn.Checked || this.multiDataBtn.Checked)
 					{
 						string pathMultiDataExe = System.IO.Path.Combine(Utility.MultiUtilityProgramFiles, "MultiData");
-						string pathMultiDataName = System.IO.Path.Combine(pathMultiDataExe, "MultiData.Exe");
+						string pathMultiDataName = System.IO.Path.Combine(pathMultiDataExe, "MultiData.exe");
 						// The arguments are the install type and the version separated by one
 						// space, in that order.
 						string args = String.Format("{0} {1}", mMultiConfig.configData.multiInstallType, mMultiConfig.configData.multiVersion);
@@ -777,6 +777,17 @@ namespace Install
 					}
 				}
 			}
+		}
+
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			// Mono raises no HelpRequested for F1, as Windows does: ask for help where the mouse is
+			if (keyData == Keys.F1)
+			{
+				OnHelpRequested(new HelpEventArgs(Control.MousePosition));
+				return true;
+			}
+			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
 		private void multiAppDataBtn_CheckedChanged(object sender, System.EventArgs e)
