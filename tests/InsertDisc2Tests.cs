@@ -8,7 +8,7 @@ namespace Tests
 		public void PromptsForDiscTwoAndEndsOnOk()
 		{
 			var p = Programs.Start("MultiUtility/InsertDisc2/InsertDisc2.exe", "", Programs.Bin);
-			Programs.Key(Programs.WaitForWindow("Change Disc"), "Return");
+			Programs.Key("Change Disc", "Return", 0);
 			Programs.Exits(p);
 		}
 	}

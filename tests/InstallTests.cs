@@ -53,6 +53,10 @@ namespace Tests
 			Programs.Click("Next >");
 			Assert.False(Programs.IsShown("Where to install"));
 
+			Programs.Xdotool("mousemove --window " + Programs.WaitForWindow("Data only") + " 40 8");
+			Programs.Key("Data only", "F1", 500);
+			Programs.Key("OK", "Return", 500);
+
 			Programs.Click("I accept the licence");
 			Programs.Click("Next >");
 			Programs.Key("Where to install", "Escape", 500);

@@ -58,7 +58,7 @@ namespace Tests
 			File.Delete(log);
 			var p = Programs.Start("MultiUtility/MultiData/MultiData.exe", args, wd);
 
-			Programs.Key(Programs.WaitForWindow("Failed to load data"), "Return");
+			Programs.Key("Failed to load data", "Return", 0);
 			Programs.Exits(p);
 			Assert.Contains("Data could not be loaded from disk", File.ReadAllText(log));
 			Assert.Contains(message, File.ReadAllText(log));

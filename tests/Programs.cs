@@ -57,14 +57,12 @@ namespace Tests
 			throw new TimeoutException("No window " + title);
 		}
 
-		public static void Key(string window, string key)
-		{
-			Xdotool("key --window " + window + " " + key);
-		}
-
+		/// <summary>
+		/// Presses key in the window whose text is title, then waits pause milliseconds.
+		/// </summary>
 		public static void Key(string title, string key, int pause)
 		{
-			Key(WaitForWindow(title), key);
+			Xdotool("key --window " + WaitForWindow(title) + " " + key);
 			Thread.Sleep(pause);
 		}
 

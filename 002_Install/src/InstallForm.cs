@@ -781,7 +781,7 @@ namespace Install
 
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
-			// Mono raises no HelpRequested for F1, as Windows does: ask for help where the mouse is
+			// Windows asks for help on F1 by itself, Mono does not: ask for it here, where the mouse is
 			if (keyData == Keys.F1)
 			{
 				OnHelpRequested(new HelpEventArgs(Control.MousePosition));
