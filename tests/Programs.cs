@@ -49,7 +49,7 @@ namespace Tests
 		{
 			for (int i = 0; i < 300; i++)
 			{
-				string found = Xdotool("search --onlyvisible --name \"^" + title + "$\"");
+				string found = Find(title);
 				if (found.Length > 0)
 					return found.Split('\n')[0];
 				Thread.Sleep(100);
@@ -75,9 +75,14 @@ namespace Tests
 			Thread.Sleep(500);
 		}
 
+		static string Find(string title)
+		{
+			return Xdotool("search --onlyvisible --name \"^" + title + "$\"");
+		}
+
 		public static bool IsShown(string title)
 		{
-			return Xdotool("search --onlyvisible --name \"^" + title + "$\"").Length > 0;
+			return Find(title).Length > 0;
 		}
 
 		/// <summary>
