@@ -569,6 +569,7 @@ namespace Install
 		{
 			RegistryKey multiKey = Utility.GetMultiRegistryKey();
 			string guid = (string) multiKey.GetValue("UninstallGUID");
+			multiKey.Close();
 			// A missing value (null) or an empty string both mean there is nothing to uninstall,
 			// and msiexec is not started.
 			bool goUninstall = (guid!=null && guid!=String.Empty);
@@ -581,6 +582,8 @@ namespace Install
 			Process p = Utility.Start(cmd, args, wd);
 			if (p != null)
 				p.WaitForExit();
+			else
+				throw new Exception("Failure uninstalling Multi. MSIEXEC could not be started");
 
 			trace.write(String.Format("Return code from MSIEXEC: {0} for uninstall of {1}", p.ExitCode, guid));
 
@@ -634,6 +637,8 @@ namespace Install
                     SetProgressBarIncrement(1);
                     if (p != null)
                         p.WaitForExit();
+                    else
+                        throw new Exception("Failure installing Multi. MSIEXEC could not be started");
 
 					trace.write(String.Format("Return code from MSIEXEC: {0} for MultiCdSetup.smi", p.ExitCode));
 
@@ -674,6 +679,7 @@ namespace Install
 					// Re-edit any Web.config not done during install
 					RegistryKey multiKey = Utility.GetMultiRegistryKey();
 					string webConfigLocation = (string) multiKey.GetValue("web.config");
+					multiKey.Close();
 					// Web.config is edited only when the registry holds its location; with no
 					// value, this step is silently skipped.
 					if (webConfigLocation != null)
@@ -693,8 +699,9 @@ namespace Install
 				if (display_disk2_prompt)
 					this.DisplayDiskTwoPrompt();
 				else
-				  System.Windows.Forms.MessageBox.Show(this,
-				    AResources.GetString("IDS_INSTALL_SUCCESS"),"",MessageBoxButtons.OK);
+				  // install runs on the worker thread: the form's message box is shown on the UI thread
+				  this.Invoke((SetCallback)delegate { System.Windows.Forms.MessageBox.Show(this,
+				    AResources.GetString("IDS_INSTALL_SUCCESS"),"",MessageBoxButtons.OK); });
 			}
 			catch (System.Exception ex)
 			{

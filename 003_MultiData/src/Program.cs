@@ -146,6 +146,7 @@ namespace MultiData
                 {
                     registryKey.SetValue("servinfoInstalled", setupData.InstallServiceinfo);
                 }
+                registryKey.Close();
             }
         }
 
@@ -197,6 +198,7 @@ namespace MultiData
                 {
                     registryKey.SetValue("servinfoInstalled", setupData.InstallServiceinfo);
                 }
+                registryKey.Close();
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Xml;
+using Microsoft.Win32;
 using MultiBase.Common;
 
 namespace MultiBase.Configuration
@@ -17,7 +18,8 @@ namespace MultiBase.Configuration
 
 		private static string GetWebConfigLocation()
 		{
-			return (string)Utility.GetMultiRegistryKey().GetValue("web.config");
+			using (RegistryKey multiKey = Utility.GetMultiRegistryKey())
+				return (string)multiKey.GetValue("web.config");
 		}
 
 		public static bool CheckConfigFileExists()
