@@ -692,7 +692,6 @@ namespace Install
 				// Display prompt to change disc to Disk 2
 				bool requested_multi_data_install = (this.multiDataBtn.Checked || this.multiAppDataBtn.Checked);
 				bool is_access_install = (mMultiConfig.configData.multiVersion == MultiBase.Common.Utility.InstalledMultiVersion.Access);
-				bool is_multicdsetup_installer_available = System.IO.File.Exists(System.IO.Path.Combine(mMultiConfig.configData.installPath, "MultiCdConfig.exe"));
 				// Access installs never get the disc prompt. Otherwise the prompt appears exactly
 				// when data was requested, and in that case the success message is not shown.
 				bool display_disk2_prompt = is_access_install ? false : requested_multi_data_install;

@@ -29,7 +29,7 @@ namespace MultiData
                 // in the log.
                 foreach (string arg in args)
                 {
-                    trace.write("... " + (string)arg);
+                    trace.write("... " + arg);
                 }
 
                 // Checked before args[0] is read below, so an empty command line reports a clear
